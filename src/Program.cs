@@ -13,7 +13,7 @@ class Program
         DIJKSTRA m = new DIJKSTRA();
 
         List<Point3D> point3D = new List<Point3D>();
-        using (StreamReader sr = new StreamReader("D:\\Lavoro\\VisualStudio\\Wayback\\Test\\Experiment_03_Rome_IT.csv"))
+        using (StreamReader sr = new StreamReader(args.Length > 0 ? args[0] : "D:\\Lavoro\\VisualStudio\\Wayback\\Test\\Experiment_03_Rome_IT.csv"))
         {
             // Splitting on '\n' leaves a trailing '\r' on Windows line endings; the Trim below
             // removes it. Empty lines are dropped here.
