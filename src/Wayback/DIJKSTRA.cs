@@ -174,6 +174,7 @@ namespace Wayback
             {
                 best_path.Add(nodes[s]);
             }
+            best_distance = best_score[finish_id];
             return best_path;
         }
 
