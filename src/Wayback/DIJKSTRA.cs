@@ -185,10 +185,10 @@ namespace Wayback
         public List<Point3D> Generate(List<Point3D> point3D, int start, int stop)
         {
             int original_point_count = point3D.Count();
-            // Crossing nodes are numbered from the track length upward, after the track's own
-            // points.
-            int point_count = original_point_count;
             int current_point_count = nodes.Count();
+            // Crossing nodes are numbered after the track's own points, by their place in the
+            // node list.
+            int point_count = current_point_count + original_point_count;
 
             for (int i = 0; i < original_point_count - 1; i++)
             {
@@ -267,10 +267,10 @@ namespace Wayback
                         // link it to both ends of both segments, and the original segments stay in
                         // place.
                         nodes.Add(new Point3D(xc, yc, (zmCD + zmAB) / 2));
-                        segments.Add(new Segment(i, point_count));
-                        segments.Add(new Segment(point_count, i + 1));
-                        segments.Add(new Segment(j, point_count));
-                        segments.Add(new Segment(point_count, j + 1));
+                        segments.Add(new Segment(i + current_point_count, point_count));
+                        segments.Add(new Segment(point_count, i + 1 + current_point_count));
+                        segments.Add(new Segment(j + current_point_count, point_count));
+                        segments.Add(new Segment(point_count, j + 1 + current_point_count));
                         point_count++;
                     }
                 }

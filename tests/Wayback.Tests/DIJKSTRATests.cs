@@ -38,6 +38,16 @@ namespace Wayback
         }
 
         [Fact]
+        public void GenerateAppendedTrackLinksItsOwnCrossing()
+        {
+            DIJKSTRA m = new DIJKSTRA();
+            m.Generate(new List<Point3D> { new Point3D(0, 0, 0), new Point3D(10, 0, 0), new Point3D(20, 0, 0) }, 0, 2);
+            List<Point3D> path = m.Generate(SelfCrossingTrack(0), 3, 5);
+            Assert.Equal(new[] { 3, 7, 5 }, Indices(m, path));
+            Assert.DoesNotContain(m.GetSegments(), s => (s.n1 < 3) != (s.n2 < 3));
+        }
+
+        [Fact]
         public void GenerateTracksGoesThroughTheirCrossing()
         {
             DIJKSTRA m = new DIJKSTRA();
