@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Wayback;
@@ -27,9 +28,9 @@ class Program
                     // third are ignored.
                     if (aa.Length >= 3)
                     {
-                        double X = Convert.ToDouble(aa[0]);
-                        double Y = Convert.ToDouble(aa[1]);
-                        double Z = Convert.ToDouble(aa[2]);
+                        double X = Convert.ToDouble(aa[0], CultureInfo.InvariantCulture);
+                        double Y = Convert.ToDouble(aa[1], CultureInfo.InvariantCulture);
+                        double Z = Convert.ToDouble(aa[2], CultureInfo.InvariantCulture);
                         Point3D oPoint = new Point3D(X, Y, Z);
                         point3D.Add(oPoint);
                     }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using Xunit;
 
@@ -25,12 +26,12 @@ namespace Wayback
         [Fact]
         public void MainPrintsVersionAndStepsOfTheShippedTrack()
         {
-            // The 74 points are nodes 0 to 73: 36 passes between x=0 and x=100, one step up, then
+            // The 74 points are nodes 0 to 73: 36 passes between x=0 and x=50, one step up, then
             // 36 steep passes. Each pass crosses each steep pass, and the crossings are numbered
             // 74 + 36 * pass + steep pass, so node 1213 lies where pass 31 meets steep pass 23,
-            // (56,-1) to (58,37). From node 10, (0,10), the shortest way runs along pass 10 to its
-            // crossing with steep pass 23, up to that pass's top end (node 61) and back down to
-            // node 1213: four nodes.
+            // (28,-0.5) to (29,18.5). From node 10, (0,5), the shortest way runs along pass 10 to
+            // its crossing with steep pass 23, up to that pass's top end (node 61) and back down
+            // to node 1213: four nodes.
             string csv = Path.Combine(AppContext.BaseDirectory, "Experiment_03_Rome_IT.csv");
             string[] lines = Run(csv);
             Assert.Contains("Version 20240731.A", lines);
@@ -38,7 +39,17 @@ namespace Wayback
 
             string messy = Path.GetTempFileName();
             File.WriteAllText(messy, "\n1,2\n" + File.ReadAllText(csv));
-            lines = Run(messy);
+            // Decimal points are read as such where the culture writes a comma.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                lines = Run(messy);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
             File.Delete(messy);
             Assert.Contains("nStep 4", lines);
         }
