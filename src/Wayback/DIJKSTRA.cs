@@ -246,10 +246,10 @@ namespace Wayback
                     double y_num = (y3 - y4) * (x1 * y2 - y1 * x2) - (y1 - y2) * (x3 * y4 - y3 * x4);
                     xc = x_num / x_den;
                     yc = y_num / x_den;
-                    // This is the position along each segment measured on X. For example, x1=0,
-                    // x2=10, xc=4 gives 0.4.
-                    tcA = (xc - x1) / (x2 - x1);
-                    tcB = (xc - x3) / (x4 - x3);
+                    // This is the position along each segment measured on X, or on Y for a segment
+                    // with constant X. For example, x1=0, x2=10, xc=4 gives 0.4.
+                    tcA = x2 != x1 ? (xc - x1) / (x2 - x1) : (yc - y1) / (y2 - y1);
+                    tcB = x4 != x3 ? (xc - x3) / (x4 - x3) : (yc - y3) / (y4 - y3);
                     // Interpolated height of each segment at the crossing.
                     zmAB = z1 + tcA * (z2 - z1);
                     zmCD = z3 + tcB * (z4 - z3);
@@ -371,8 +371,8 @@ namespace Wayback
                     double y_num = (y3 - y4) * (x1 * y2 - y1 * x2) - (y1 - y2) * (x3 * y4 - y3 * x4);
                     xc = x_num / x_den;
                     yc = y_num / x_den;
-                    tcA = (xc - x1) / (x2 - x1);
-                    tcB = (xc - x3) / (x4 - x3);
+                    tcA = x2 != x1 ? (xc - x1) / (x2 - x1) : (yc - y1) / (y2 - y1);
+                    tcB = x4 != x3 ? (xc - x3) / (x4 - x3) : (yc - y3) / (y4 - y3);
                     zmAB = z1 + tcA * (z2 - z1);
                     zmCD = z3 + tcB * (z4 - z3);
                     if (tcA > 0 && tcA < 1 && tcB > 0 && tcB < 1)

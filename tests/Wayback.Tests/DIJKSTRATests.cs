@@ -35,6 +35,11 @@ namespace Wayback
             Assert.Equal(4, m.GetNodes().Count);
             Assert.Equal(new[] { 0, 1, 2 }, Indices(m, path));
             Assert.Equal(Math.Sqrt(200) + Math.Sqrt(125), m.best_distance, 9);
+
+            // Segment 2 runs with constant X, and segments 0 and 4 cross it.
+            m = new DIJKSTRA();
+            path = m.Generate(new List<Point3D> { new Point3D(0, 5, 0), new Point3D(10, 5, 0), new Point3D(5, 10, 0), new Point3D(5, 0, 0), new Point3D(0, 2, 0), new Point3D(10, 3, 0) }, 0, 5);
+            Assert.Equal(new[] { 0, 6, 3, 7, 5 }, Indices(m, path));
         }
 
         [Fact]
