@@ -342,9 +342,9 @@ namespace Wayback
             double zmCD = 0;
             int tr = 0;
 
-            // Both loops step by two, so only segments at even positions in the list are compared.
-            // Segment positions drift from node positions by one per track.
-            for (int i = 0; i < segment_count - 2; i += 2)
+            // Segment i is tested against every later segment, but the next one when it shares an
+            // endpoint with it.
+            for (int i = 0; i < segment_count - 1; i++)
             {
                 int an1 = segments[i].n1;
                 int an2 = segments[i].n2;
@@ -355,7 +355,7 @@ namespace Wayback
                 x2 = nodes[an2].X;
                 y2 = nodes[an2].Y;
                 z2 = nodes[an2].Z;
-                for (int j = i + 2; j < segment_count - 1; j += 2)
+                for (int j = segments[i + 1].n1 == an2 ? i + 2 : i + 1; j < segment_count; j++)
                 {
                     int bn1 = segments[j].n1;
                     int bn2 = segments[j].n2;

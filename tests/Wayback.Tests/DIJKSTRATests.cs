@@ -67,6 +67,17 @@ namespace Wayback
             Assert.Equal(5, path[1].X);
             Assert.Equal(5, path[1].Y);
             Assert.Equal(2 * Math.Sqrt(50) + 10, m.best_distance, 9);
+
+            // Segment 1, odd and next to the others in the list, crosses segments 0 and 2, the
+            // last one; both run with constant X.
+            tracks = new List<List<Point3D>>
+            {
+                new List<Point3D> { new Point3D(5, 0, 0), new Point3D(5, 10, 0) },
+                new List<Point3D> { new Point3D(0, 5, 0), new Point3D(10, 5, 0) },
+                new List<Point3D> { new Point3D(8, 0, 0), new Point3D(8, 10, 0) }
+            };
+            path = m.Generate(tracks, 0, 5);
+            Assert.Equal(new[] { 0, 6, 3, 7, 5 }, Indices(m, path));
         }
     }
 }
