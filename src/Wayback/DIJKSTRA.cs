@@ -71,8 +71,8 @@ namespace Wayback
             node_score[current_node_idx, 1] = 0;
             best_sequence.ElementAt(current_node_idx).Add(start_id);
 
-            // The loop ends when the finish is settled, or when the fallback index step runs past
-            // the last node.
+            // The loop ends when the finish is settled, when no reached node is left to settle, or
+            // when the fallback index step runs past the last node.
             while (!node_status[finish_id])
             {
                 // Relaxations below compare against last round's values, so this round's values
@@ -81,7 +81,7 @@ namespace Wayback
                 {
                     node_score[i, 0] = node_score[i, 1];
                 }
-                // Setting this to 0 keeps the node just settled out of the candidate pick below.
+                // The node just settled drops its tentative score; best_score keeps its distance.
                 node_score[current_node_idx, 1] = 0;
 
                 // Segments are stored one way (n1 to n2) but are followed both ways.
@@ -127,13 +127,12 @@ namespace Wayback
                     }
                 }
 
-                // Candidates are the nodes with a positive tentative score, which are the
-                // unsettled nodes reached so far.
+                // Candidates are the unsettled nodes reached so far, those at distance 0 among them.
                 List<int> idxs = new List<int>();
                 List<double> vals = new List<double>();
                 for (int i = 0; i < node_nr; i++)
                 {
-                    if (node_score[i, 1] > 0)
+                    if (!node_status[i] && best_sequence.ElementAt(i).Count > 0)
                     {
                         idxs.Add(i);
                         vals.Add(node_score[i, 1]);
@@ -160,9 +159,8 @@ namespace Wayback
                 }
                 else
                 {
-                    // With no candidate left, the search moves to the next index by number without
-                    // settling it.
-                    if (++current_node_idx >= node_nr) break;
+                    // With no candidate left, the finish cannot be reached from the start.
+                    break;
                 }
             }
             // This is whatever sequence was last recorded for the finish; it is empty if the

@@ -36,6 +36,11 @@ namespace Wayback
             Assert.Equal(new[] { 0, 1, 2 }, Indices(m, path));
             Assert.Equal(Math.Sqrt(200) + Math.Sqrt(125), m.best_distance, 9);
 
+            // A repeated point lies at distance 0, and the way goes on from it.
+            m = new DIJKSTRA();
+            path = m.Generate(new List<Point3D> { new Point3D(0, 0, 0), new Point3D(0, 0, 0), new Point3D(10, 0, 0) }, 0, 2);
+            Assert.Equal(new[] { 0, 1, 2 }, Indices(m, path));
+
             // Segment 2 runs with constant X, and segments 0 and 4 cross it.
             m = new DIJKSTRA();
             path = m.Generate(new List<Point3D> { new Point3D(0, 5, 0), new Point3D(10, 5, 0), new Point3D(5, 10, 0), new Point3D(5, 0, 0), new Point3D(0, 2, 0), new Point3D(10, 3, 0) }, 0, 5);
@@ -78,6 +83,10 @@ namespace Wayback
             };
             path = m.Generate(tracks, 0, 5);
             Assert.Equal(new[] { 0, 6, 3, 7, 5 }, Indices(m, path));
+
+            // Without the middle track no way leads from the first track to the last.
+            tracks.RemoveAt(1);
+            Assert.Empty(m.Generate(tracks, 0, 3));
         }
     }
 }
