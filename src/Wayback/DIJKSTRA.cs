@@ -287,7 +287,7 @@ namespace Wayback
             int original_point_count = 0;
             int current_point_count = 0;
             int point_count = 0;
-            int transport_idx = 1;
+            int track_nr = 1;
 
             nodes.Clear();
             segments.Clear();
@@ -299,18 +299,18 @@ namespace Wayback
                 current_point_count = nodes.Count();
                 for (int i = 0; i < original_point_count - 1; i++)
                 {
-                    Point3D point = new Point3D(traccia[i].X, traccia[i].Y, traccia[i].Z, transport_idx);
+                    Point3D point = new Point3D(traccia[i].X, traccia[i].Y, traccia[i].Z, track_nr);
                     point.n = i;
                     nodes.Add(point);
                     // No segment joins the last point of one track to the first point of the next.
-                    segments.Add(new Segment(i + current_point_count, i + 1 + current_point_count, transport_idx));
+                    segments.Add(new Segment(i + current_point_count, i + 1 + current_point_count, track_nr));
                 }
                 {
-                    Point3D point = new Point3D(traccia[original_point_count - 1].X, traccia[original_point_count - 1].Y, traccia[original_point_count - 1].Z, transport_idx);
+                    Point3D point = new Point3D(traccia[original_point_count - 1].X, traccia[original_point_count - 1].Y, traccia[original_point_count - 1].Z, track_nr);
                     point.n = original_point_count - 1;
                     nodes.Add(point);
                 }
-                transport_idx++;
+                track_nr++;
             }
 
             // The count is fixed before crossings are added, so the new segments are never tested.
