@@ -23,14 +23,14 @@ class Program
             {
                 if (itm.Length > 0)
                 {
-                    var aa = itm.Trim().Split(',');
+                    var fields = itm.Trim().Split(',');
                     // Lines with fewer than three fields are skipped, and any fields after the
                     // third are ignored.
-                    if (aa.Length >= 3)
+                    if (fields.Length >= 3)
                     {
-                        double X = Convert.ToDouble(aa[0], CultureInfo.InvariantCulture);
-                        double Y = Convert.ToDouble(aa[1], CultureInfo.InvariantCulture);
-                        double Z = Convert.ToDouble(aa[2], CultureInfo.InvariantCulture);
+                        double X = Convert.ToDouble(fields[0], CultureInfo.InvariantCulture);
+                        double Y = Convert.ToDouble(fields[1], CultureInfo.InvariantCulture);
+                        double Z = Convert.ToDouble(fields[2], CultureInfo.InvariantCulture);
                         Point3D oPoint = new Point3D(X, Y, Z);
                         point3D.Add(oPoint);
                     }
