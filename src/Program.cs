@@ -18,8 +18,8 @@ class Program
         {
             // Splitting on '\n' leaves a trailing '\r' on Windows line endings; the Trim below
             // removes it. Empty lines are dropped here.
-            String[] line = sr.ReadToEnd().Split('\n').ToList().FindAll(p => p.Length > 0).ToArray();
-            foreach (var itm in line)
+            String[] lines = sr.ReadToEnd().Split('\n').ToList().FindAll(p => p.Length > 0).ToArray();
+            foreach (var itm in lines)
             {
                 if (itm.Length > 0)
                 {
